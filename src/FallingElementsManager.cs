@@ -1,0 +1,133 @@
+using UnityEngine;
+
+/// <summary>
+/// Spawns falling elements. The integer keys are FallingElementType values by enum order, so
+/// reordering the enum changes what these numbers pick.
+/// </summary>
+public class FallingElementsManager : MonoBehaviour {
+
+    /// <summary>
+    /// Chooses only from unwelcome types: 7 (SMALLER) and REVERSE at weight 2 each, and 12 (FASTER)
+    /// at weight 1. That gives 40%, 40% and 20%.
+    /// </summary>
+    public void CreateBadFallingElement(Vector3 _position) {
+        var shuffler = new Weighted_Randomizer.DynamicWeightedRandomizer<int>();
+        shuffler.Add(7, 2);
+        shuffler.Add((int)FallingElement.FallingElementType.REVERSE, 2);
+        shuffler.Add(12, 1);
+        GameObject go = Instantiate(GameManager.instance.fallingElementPrefab, GameManager.instance.activeElementsContainer.transform);
+        go.transform.position = _position;
+        go.GetComponent<FallingElement>().Init((FallingElement.FallingElementType)shuffler.NextWithReplacement());
+    }
+
+    public void CreateSelectedFallingElement(Vector3 _position, FallingElement.FallingElementType _fallingElementType)
+    {
+        GameObject go = Instantiate(GameManager.instance.fallingElementPrefab, GameManager.instance.activeElementsContainer.transform);
+        go.transform.position = _position;
+        go.GetComponent<FallingElement>().Init(_fallingElementType);
+    }
+
+    public void CreateFallingElement(GameObject brickGameObject) {
+        
+        // Stops drops near the end of a level. With 50 bricks, nothing drops once 48 are killed.
+        if(GameManager.instance.currentLevelBrickCount - 2 <= GameManager.instance.currentLevelKilledBrickCount)
+        {
+            return;
+        }
+        if (GameManager.instance.activeFallingElements.Count >= GameManager.instance.maxActiveFallingElements)
+        {
+            return;
+        }
+
+
+        var shuffler = new Weighted_Randomizer.DynamicWeightedRandomizer<int>();
+        // The weights are relative; each entry is added only while its effect would still matter.
+        // Examples are multiball at 4 balls or fewer, a shield not overlapping an active one, a
+        // paddle size not yet at its limit, lives below the maximum, and one gift per level.
+        shuffler.Add(0, 20);
+        
+        if(GameManager.instance.activeBalls.Count <= 4)
+        {
+            shuffler.Add(1, 15);
+        }
+
+        if (!GameManager.instance.isShieldBonusActive && !GameManager.instance.isHalfLeftShieldBonusActive && !GameManager.instance.isHalfRightShieldBonusActive)
+        {
+            shuffler.Add(2, 10);
+        }
+        if (!GameManager.instance.isShieldBonusActive && !GameManager.instance.isHalfLeftShieldBonusActive)
+        {
+            shuffler.Add(3, 10);
+        }
+        if (!GameManager.instance.isShieldBonusActive && !GameManager.instance.isHalfRightShieldBonusActive)
+        {
+            shuffler.Add(4, 10);
+        }
+        shuffler.Add(5, 10);
+        if(GameManager.instance.paddleGO.GetComponent<SpriteRenderer>().size.x < GameManager.instance.paddleMaxSizeX)
+        {
+            shuffler.Add(6, 10);
+        }
+        if(GameManager.instance.paddleGO.GetComponent<SpriteRenderer>().size.x > GameManager.instance.paddleMinSizeX)
+        {
+            shuffler.Add(7, 10);
+        }
+        if(GameManager.instance.lifes < GameManager.instance.maxLifes)
+        {
+            shuffler.Add(8, 3);
+        }
+        shuffler.Add(9, 4);
+        shuffler.Add(10, 3);
+
+        if (!GameManager.instance.isGiftDroppedAtCurrentLevel)
+        {
+            shuffler.Add(11, 3);
+        }
+        shuffler.Add(12, 10);
+        shuffler.Add(13, 10);
+        shuffler.Add((int)FallingElement.FallingElementType.REVERSE, 2);
+        shuffler.Add(14, 2);
+        shuffler.Add((int)FallingElement.FallingElementType.MEGA_COIN, 1);
+        shuffler.Add((int)FallingElement.FallingElementType.BIGGER_BALL, 10);
+        shuffler.Add((int)FallingElement.FallingElementType.HAMMER, 5);
+        shuffler.Add((int)FallingElement.FallingElementType.RAINBOW, 2);
+
+
+
+
+        // The roll is 0..99 compared with <=, so a percentage of 10 passes on 11 of the 100
+        // values.
+        int random = UnityEngine.Random.Range(0, 100);
+        if (random <= GameManager.instance.GetfallingElementDropPercentage())
+        {
+            FallingElement.FallingElementType fallingElementType = (FallingElement.FallingElementType)shuffler.NextWithReplacement();
+            if (fallingElementType == FallingElement.FallingElementType.MULTIBALL)
+            {
+                GameManager.instance.currentLevelKilledBricksWithoutMultiballBonus = 0;
+            }
+            // More than 30 kills without a multiball drop force a multiball while 4 or fewer balls
+            // are active.
+            if(GameManager.instance.currentLevelKilledBricksWithoutMultiballBonus > 30&& GameManager.instance.activeBalls.Count <= 4)
+            {
+                fallingElementType = FallingElement.FallingElementType.MULTIBALL;
+            }
+            // This check comes last, so even a forced multiball becomes a coin when that type is
+            // already falling.
+            if (fallingElementType != FallingElement.FallingElementType.COIN && GameManager.instance.activeFallingElements.Contains(fallingElementType))
+            {
+                fallingElementType = FallingElement.FallingElementType.COIN;
+            }
+            GameObject go = Instantiate(GameManager.instance.fallingElementPrefab, GameManager.instance.activeElementsContainer.transform);
+            go.transform.position = brickGameObject.transform.position;
+            go.GetComponent<FallingElement>().Init(fallingElementType);
+            // The flag is set only once the final type is known, so a gift that was swapped for a
+            // coin does not block later gifts.
+            if (fallingElementType == FallingElement.FallingElementType.GIFT)
+            {
+                GameManager.instance.isGiftDroppedAtCurrentLevel = true;
+            }
+
+        }
+    }
+
+}
