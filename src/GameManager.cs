@@ -17,6 +17,11 @@ public class GameManager : MonoBehaviour
 
     public enum PlayState { NOT_IN_GAME, STARTING, PLAYING, BALL_LOST, GAME_OVER, LEVEL_COMPLETED, PAUSED }
 
+    public static class PopupOpenType
+    {
+        public const int SCALE = 1; //the scale animation over the first background overlay
+    }
+
     //MANAGER REFERENCES
     public ParticleAnimationManager particleAnimationManager;
     public GooglePlayManager googlePlayManager;
