@@ -163,7 +163,7 @@ public static class Host
         {
             _text.AppendLine(indent + _go.name + ": fill " + _go.GetComponent<Image>().fillAmount.ToString("0.00", CultureInfo.InvariantCulture));
         }
-        else if (children.Length > 0 || _go.name.Contains("Panel") || _go.name.Contains("opup") || _go.GetComponent<Collectible>())
+        else
         {
             _text.AppendLine(indent + _go.name);
         }

@@ -24,7 +24,7 @@ public static class Scenes
 
     // One row a string, one brick a letter: b plain, u unbreakable, m multi-stage, o bomb,
     // l lightning, k key, L lock, M mother, 1/2/3/9 children of mother 1/2/3/99, h health,
-    // f forced drop, i teleport in, O teleport out, p bumper, B big boss, C colour-changing.
+    // f forced drop (multiball), t forced drop (time), i teleport in, O teleport out, p bumper, B big boss, C colour-changing.
     static readonly string[][] layouts =
     {
         new[] { "bbbbbbbb", "bbbbbbbb" },
@@ -36,7 +36,7 @@ public static class Scenes
         new[] { "i......O", "bbbbbbbb" },
         new[] { "...p....", "bbbbbbbb" },
         new[] { "CCCCCCCC" },
-        new[] { "bbbbbbbb" },
+        new[] { "bbbtbbbb" },
         new[] { "bbbbbbbb", "bbbbbbbb" },
         new[] { "1.2..3.9", "...B...." },
     };
@@ -44,6 +44,7 @@ public static class Scenes
     static readonly (string panel, string prefixes)[] panels =
     {
         ("mainMenuPanel", "title playButton playSurvivalButton shopButton leaderboardButton upgradesButton collectiblesButton scoreText soundButton mainMenuShopButton surviveModeRankText classicModeRankText"),
+        ("surviveModeNextMoveProgressContainer", "surviveModeNextMoveProgressBar"),
         ("gamePanel", "life surviveModeNextMove touchPanel giftCountText coinCountText missedBricks surviveModeSpeedText destroyedBricks levelTimeText timedLevelText infoPanel devMode hiddenOpenButton bonusOpenContainer inGameBonus watchAMovieButton ballAppear"),
         ("levelCompletedPanel", "levelCompleted doubleCoinsButton doubleBonusEarned"),
         ("surviveModeFinishPanel", "surviveModeCompleted surviveModeDoubleCoinsButton surviveModeDoubleBonusEarned"),
@@ -135,6 +136,9 @@ public static class Scenes
         {
             Wire(c, null, false);
         }
+        AnimateUiElement slide = game.levelCompletedCoinsText.gameObject.AddComponent<AnimateUiElement>();
+        slide.animType = AnimateUiElement.AnimType.SWIPE_FROM_BOTTOM;
+        slide.isFade = true;
     }
 
     static string AtlasName(string _type)
@@ -183,10 +187,11 @@ public static class Scenes
                 particle.SetActive(false);
             }
         }
+        World("RotatingEffect").AddComponent<ObvaRo.ParticleFX03.Rotating>().rotationSpeed = new Vector3(0, 0, 90);
         GameObject bricks = World("brickContainer");
         for (int level = 1; level <= 54; level++)
         {
-            string[] layout = colourLevels.Contains(level) ? layouts[8] : bigBossLevels.Contains(level) ? layouts[11] : layouts[level <= 12 ? level - 1 : (level - 1) % 8];
+            string[] layout = colourLevels.Contains(level) ? layouts[8] : timedLevels.Contains(level) ? layouts[9] : bigBossLevels.Contains(level) ? layouts[11] : layouts[level <= 12 ? level - 1 : (level - 1) % 8];
             Level(bricks, "Level" + level, layout, 3.6f);
         }
         Level(bricks, "Level5000", Enumerable.Repeat("bbbbbbbb", 30).ToArray(), 3.6f + 0.35f * 29);
@@ -231,8 +236,8 @@ public static class Scenes
         b.isChildren = "1239".Contains(_kind);
         b.childrenId = _kind == '9' ? 99 : _kind - '0';
         b.isHealth = _kind == 'h';
-        b.isForceDropFallingElement = _kind == 'f';
-        b.forceDropFallingElementType = FallingElement.FallingElementType.MULTIBALL;
+        b.isForceDropFallingElement = _kind == 'f' || _kind == 't';
+        b.forceDropFallingElementType = _kind == 't' ? FallingElement.FallingElementType.TIME : FallingElement.FallingElementType.MULTIBALL;
         b.isTeleportIn = b.isTeleportOnlyEntrance = _kind == 'i';
         b.isTeleportOut = b.isTeleportOutForceDownDirection = _kind == 'O';
         b.teleportId = 1;
@@ -270,7 +275,7 @@ public static class Scenes
             b.bossElementCount = 4;
             b.isBigBossLevel = bigBossLevels.Contains(level);
             b.background = level % 4 == 0 ? 2 : 1;
-            Wire(b, go, false);
+            Wire(b, go, true);
         }
         foreach (int level in chestLevels)
         {
@@ -391,17 +396,18 @@ public static class Scenes
         return _name;
     }
 
-    static GameObject Named(string _name, GameObject _scope, bool _hidden = false)
+    static GameObject Named(string _name, GameObject _scope, bool _hidden = false, bool _inWorld = false)
     {
         string key = Key(_name);
         if (named.TryGetValue((_scope, key), out GameObject go))
         {
+            go.name = go.name == key ? _name : go.name; //a panel made for its children takes its field's name
             return go;
         }
         go = new GameObject(_name, true);
         named[(_scope, key)] = go;
-        string panel = _scope == null ? panels.FirstOrDefault(p => p.panel != key && p.prefixes.Split(' ').Any(key.StartsWith)).panel : null;
-        go.transform.SetParent(_scope != null ? _scope.transform : panel != null ? Named(panel, null).transform : canvas.transform);
+        string panel = _scope == null && !_inWorld ? panels.FirstOrDefault(p => p.panel != key && p.prefixes.Split(' ').Any(key.StartsWith)).panel : null;
+        go.transform.SetParent(_scope != null ? _scope.transform : panel != null ? Named(panel, null).transform : _inWorld ? world.transform : canvas.transform);
         if (key.Contains("Overlay"))
         {
             go.AddComponent<CanvasGroup>();
@@ -429,13 +435,14 @@ public static class Scenes
             }
             Type t = f.FieldType;
             object value = null;
+            bool inWorld = _c is AudioManager || _c is ParticleAnimationManager || f.Name.Contains("Particle");
             if (managers.ContainsKey(t))
             {
                 value = managers[t];
             }
             else if (t == typeof(GameObject))
             {
-                value = Named(f.Name, _scope, _hidden);
+                value = Named(f.Name, _scope, _hidden, inWorld);
             }
             else if (t == typeof(Transform))
             {
@@ -447,7 +454,7 @@ public static class Scenes
             }
             else if (typeof(Component).IsAssignableFrom(t))
             {
-                GameObject owner = _c.gameObject.GetComponent(t) ? _c.gameObject : Named(f.Name, _scope, _hidden);
+                GameObject owner = _c.gameObject.GetComponent(t) ? _c.gameObject : Named(f.Name, _scope, _hidden, inWorld);
                 value = owner.GetComponent(t) ?? owner.AddComponent(t);
             }
             if (value != null)

@@ -1220,9 +1220,9 @@ public class GameManager : MonoBehaviour
             surviveModeCompletedBrickNewRecordGo.SetActive(true);
             surviveModeRecordBricksDestroyed = surviveGameModeDestroyedBricksCount;
         }
-        if (surviveModeRecordTime > (int)levelTime)
+        if (surviveModeRecordTime < (int)levelTime)
         {
-            levelCompletedTimeNewRecordGo.SetActive(true);
+            surviveModeCompletedTimeNewRecordGo.SetActive(true);
             surviveModeRecordTime = (int)levelTime;
         }
 

@@ -1,7 +1,7 @@
 // Stand-in for the Unity engine's 2D physics: Rigidbody2D, box and circle colliders, Collision2D,
 // Physics2D and LayerMask. Each fixed step moves the bodies by their velocity, then each new
-// contact sends OnTriggerEnter2D (either is a trigger) or OnCollisionEnter2D (a dynamic body
-// reflects off the other and is pushed out), once per contact until the two part.
+// contact sends OnTriggerEnter2D (either is a trigger) or OnCollisionEnter2D, once per contact until
+// the two part; while solid colliders touch, a dynamic body is pushed out and reflects off the other.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -153,6 +153,11 @@ namespace UnityEngine
                         continue;
                     }
                     now.Add((a, b));
+                    if (!trigger)
+                    {
+                        Bounce(ra, normal, IsDynamic(rb) ? depth / 2 : depth);
+                        Bounce(rb, -normal, IsDynamic(ra) ? depth / 2 : depth);
+                    }
                     if (contacts.Contains((a, b)))
                     {
                         continue;
@@ -163,8 +168,6 @@ namespace UnityEngine
                         Send(b, "OnTriggerEnter2D", a);
                         continue;
                     }
-                    Bounce(ra, normal, IsDynamic(rb) ? depth / 2 : depth);
-                    Bounce(rb, -normal, IsDynamic(ra) ? depth / 2 : depth);
                     Send(a, "OnCollisionEnter2D", new Collision2D { gameObject = b.gameObject, collider = b });
                     Send(b, "OnCollisionEnter2D", new Collision2D { gameObject = a.gameObject, collider = a });
                 }
