@@ -416,7 +416,7 @@ public static class Scenes
         {
             go.AddComponent<Button>();
         }
-        if (_hidden || (_scope == null && Regex.IsMatch(_name, "(Panel|Popup|popup|Overlay\\d?)(GO|Go)?$|KillAll")))
+        if (_hidden || (_scope == null && !key.Contains("Text") && Regex.IsMatch(_name, "(Panel|Popup|popup|Overlay\\d?)(GO|Go)?$|KillAll")))
         {
             go.SetActive(false);
         }

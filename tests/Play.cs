@@ -51,6 +51,7 @@ public class Play
         Game.levelCompleted = Math.Max(Game.levelCompleted, _level - 1);
         Game.isTutorialShowed = true;
         Game.isRated = true;
+        Game.chestRewardManager.collectedChestRewards.Add(_level);
         return Do("click MenuManager.ShowLevelSelect", "click LevelButton" + _level + "/LevelButton.SelectLevel", "wait 1");
     }
 
@@ -71,6 +72,10 @@ public class Play
 
 public static class PlayExtensions
 {
+    // The components of type T on the children of _parent.
+    public static T[] Children<T>(this GameObject _parent) where T : Component => _parent.transform.Children<T>();
+    public static T[] Children<T>(this Transform _parent) where T : Component => _parent.Cast<Transform>().Select(t => t.GetComponent<T>()).Where(c => c).ToArray();
+
     // Keeps the paddle under the lowest ball, as a finger would, for _seconds.
     public static Play Follow(this Play _play, float _seconds)
     {
