@@ -45,6 +45,7 @@ public static class Scenes
     {
         ("mainMenuPanel", "title playButton playSurvivalButton shopButton leaderboardButton upgradesButton collectiblesButton scoreText soundButton mainMenuShopButton surviveModeRankText classicModeRankText"),
         ("surviveModeNextMoveProgressContainer", "surviveModeNextMoveProgressBar"),
+        ("lifeContainer", "life1 life2 life3"),
         ("gamePanel", "life surviveModeNextMove touchPanel giftCountText coinCountText missedBricks surviveModeSpeedText destroyedBricks levelTimeText timedLevelText infoPanel devMode hiddenOpenButton bonusOpenContainer inGameBonus watchAMovieButton ballAppear"),
         ("levelCompletedPanel", "levelCompleted doubleCoinsButton doubleBonusEarned"),
         ("surviveModeFinishPanel", "surviveModeCompleted surviveModeDoubleCoinsButton surviveModeDoubleBonusEarned"),

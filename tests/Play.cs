@@ -21,9 +21,15 @@ public class Play
         Directory.CreateDirectory(dataPath);
         Environment.SetEnvironmentVariable("UNITY_PERSISTENT_DATA_PATH", dataPath);
         UnityEngine.Random.generator = new System.Random(7);
+        Time.time = 0;
         Debug.output = log.Add;
         Input.axes.Clear();
         _beforeStart?.Invoke(dataPath);
+        foreach (string store in new[] { "m_StoreController", "m_StoreExtensionProvider" })
+        {
+            //a new start of the app: the store is initialised anew
+            typeof(IAPManager).GetField(store, System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).SetValue(null, null);
+        }
         Host.Start(_scene);
         Engine.Step();
     }
