@@ -19,9 +19,9 @@ public static class Program
                     break;
                 }
             }
-            catch (Exception e) when (e is ArgumentException || e is IndexOutOfRangeException || e is FormatException)
+            catch (Exception e) when (e is ArgumentException || e is IndexOutOfRangeException || e is FormatException || e is System.Reflection.TargetInvocationException)
             {
-                Console.WriteLine("? " + e.Message);
+                Console.WriteLine("? " + (e.InnerException ?? e).Message);
             }
         }
     }

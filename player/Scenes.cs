@@ -417,7 +417,7 @@ public static class Scenes
         {
             go.AddComponent<Button>();
         }
-        if (_hidden || (_scope == null && !key.Contains("Text") && Regex.IsMatch(_name, "(Panel|Popup|popup|Overlay\\d?)(GO|Go)?$|KillAll")))
+        if (_hidden || (_scope == null && Regex.IsMatch(_name, "^(?!.*Text).*(Panel|Popup|popup|Overlay\\d?)(GO|Go)?$|KillAll|^infoPanel")))
         {
             go.SetActive(false);
         }
@@ -430,7 +430,7 @@ public static class Scenes
     {
         foreach (FieldInfo f in _c.GetType().GetFields(BindingFlags.Instance | BindingFlags.Public))
         {
-            if (f.IsNotSerialized || f.Name == "currentLevelBrickContainer" || f.DeclaringType.Assembly == typeof(Component).Assembly || (f.GetValue(_c) is UnityEngine.Object o && o))
+            if (f.IsDefined(typeof(NonSerializedAttribute)) || f.Name == "currentLevelBrickContainer" || f.DeclaringType.Assembly == typeof(Component).Assembly || (f.GetValue(_c) is UnityEngine.Object o && o))
             {
                 continue;
             }

@@ -2028,6 +2028,20 @@ public class GameManager : MonoBehaviour
 
     public void ShowInfoText(string _text)
     {
+        if (infoTextSequence != null)
+        {
+            infoTextSequence.Kill();
+        }
+        infoPanelText.text = _text;
+        infoPanelTextGO.transform.localScale = Vector3.zero;
+        infoPanelTextGO.SetActive(true);
+        infoTextSequence = DOTween.Sequence();
+        infoTextSequence.Append(infoPanelTextGO.transform.DOScale(1, 0.2f).SetEase(Ease.OutBack));
+        infoTextSequence.Append(infoPanelTextGO.transform.DOScale(0, 0.2f).SetEase(Ease.InBack).SetDelay(1.5f));
+        infoTextSequence.OnComplete(() =>
+        {
+            infoPanelTextGO.SetActive(false);
+        });
     }
 
     #endregion PANELS

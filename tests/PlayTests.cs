@@ -41,6 +41,7 @@ public class PlayTests
         Drop(play, FallingElement.FallingElementType.MULTIBALL, 1);
         play.Do("wait 0.8");
         Assert.True(play.Game.isShieldBonusActive);
+        Assert.Contains("infoPanelTextGO: Multiball activated!", play.Show());
         Assert.Equal(-4.6f, play.Game.bottomShieldGO.transform.position.y, 2);
         Assert.Equal(3, play.Game.activeBalls.Count);
         Drop(play, FallingElement.FallingElementType.BIGGER);

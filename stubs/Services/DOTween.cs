@@ -77,7 +77,7 @@ namespace DG.Tweening
             }
         }
 
-        internal void Kill(bool _complete)
+        public void Kill(bool _complete = false)
         {
             if (killed)
             {
