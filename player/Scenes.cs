@@ -95,7 +95,7 @@ public static class Scenes
     static void BuildPreloading()
     {
         Begin();
-        Wire(new GameObject("Preloading").AddComponent<Preloading>(), null, false);
+        Wire(new GameObject("Preloading").AddComponent<Preloading>(), null, false).loadingBarFill.fillAmount = 0;
     }
 
     static void BuildGame()

@@ -37,11 +37,8 @@ namespace UnityEngine
     public class LocalUser : IUserProfile
     {
         public string id => "local-player";
-        public bool authenticated;
-
         public void Authenticate(Action<bool> _callback)
         {
-            authenticated = true;
             Debug.Log("[sign-in] " + id + " signed in");
             _callback(true);
         }

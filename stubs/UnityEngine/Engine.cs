@@ -65,7 +65,6 @@ namespace UnityEngine
 
         public static void Step()
         {
-            Time.frameCount++;
             Time.time += frameTime;
             fixedTime += frameTime;
             while (fixedTime >= Time.fixedDeltaTime - 1e-5f)
@@ -194,6 +193,5 @@ namespace UnityEngine
         public static float time;
         public static float deltaTime = Engine.frameTime;
         public static float fixedDeltaTime = 0.02f;
-        public static int frameCount;
     }
 }
