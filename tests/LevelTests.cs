@@ -57,7 +57,7 @@ public class LevelTests
         Assert.Equal(GameManager.PlayState.GAME_OVER, play.Game.playState);
 
         play.Do("click GameManager.ButtonContinueAfterLevelFailedForCoins", "wait 0.3");
-        Assert.True(play.Active("internetConnectionRequiredPopupGO") || play.Active("shopPanelGO"));
+        Assert.True(play.Active("shopPanelGO"));
         play.Game.coins = 350;
         play.Do("click GameManager.ButtonContinueAfterLevelFailedForCoins", "wait 0.3");
         Assert.Equal(50, play.Game.coins);

@@ -168,7 +168,7 @@ public class PlayTests
         Assert.False(play.Active("doubleCoinsButtonGo"));
 
         play.Do("click GameManager.OpenShareDialogAtLevelCompleted", "wait 0.1");
-        string png = Path.Combine(play.dataPath, "cache", "brick_breaker_2.png");
+        string png = Directory.GetFiles(Path.Combine(play.dataPath, "cache"), "*.png").Single();
         byte[] bytes = File.ReadAllBytes(png);
         Assert.Equal(new byte[] { 137, 80, 78, 71 }, bytes.Take(4));
         Assert.Equal(1080, bytes[16] << 24 | bytes[17] << 16 | bytes[18] << 8 | bytes[19]);
