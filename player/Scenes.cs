@@ -122,14 +122,13 @@ public static class Scenes
         game.flyingLifePrefabGo.AddComponent<Image>();
         Scripted<Butterfly>(Body(Prefab(prefabs, "Butterfly"), "Butterfly", 0.3f, 0.3f, false, true, true));
         Scripted<Dragon>(Body(Prefab(prefabs, "Dragon"), "Dragon", 0.6f, 0.4f, false, false));
-        GameObject boss = Body(Prefab(prefabs, "BossElement"), "BossElement", 0.4f, 0.4f, false, false, true);
-        boss.AddComponent<BossElement>().sprites = new[] { new Sprite("boss0"), new Sprite("boss1"), new Sprite("boss2") };
-        Wire(boss.GetComponent<BossElement>(), boss, true);
+        GameObject boss = Scripted<BossElement>(Body(Prefab(prefabs, "BossElement"), "BossElement", 0.4f, 0.4f, false, false, true));
+        boss.GetComponent<BossElement>().sprites = new[] { new Sprite("boss0"), new Sprite("boss1"), new Sprite("boss2") };
         ((ButterflyManager)managers[typeof(ButterflyManager)]).butterflyPrefabGo = prefabs.transform.Find("Butterfly").gameObject;
         ((DragonManager)managers[typeof(DragonManager)]).dragonPrefabGo = prefabs.transform.Find("Dragon").gameObject;
         ((BossManager)managers[typeof(BossManager)]).bossElementPrefabGo = boss;
 
-        BuildWorld(game);
+        BuildWorld();
         BuildMenus();
         game.fallingElementsAtlas = Atlas(typeof(FallingElement.FallingElementType).GetEnumNames().Select(AtlasName));
         game.cubimalAtlas = Atlas(collectibleNames);
@@ -157,7 +156,7 @@ public static class Scenes
         return atlas;
     }
 
-    static void BuildWorld(GameManager _game)
+    static void BuildWorld()
     {
         Solid("BorderLeft", "Border", -3.46f, 0, 1, 12);
         Solid("BorderRight", "Border", 3.5f, 0, 1, 12);

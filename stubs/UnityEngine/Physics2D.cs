@@ -15,7 +15,6 @@ namespace UnityEngine
         public Vector2 velocity;
         public bool isKinematic;
         public bool simulated = true;
-        public float mass = 1;
         internal Vector2? moveTarget;
 
         public Vector2 position
@@ -28,7 +27,7 @@ namespace UnityEngine
         {
             if (!isKinematic)
             {
-                velocity += _mode == ForceMode2D.Impulse ? _force / mass : _force * (Time.fixedDeltaTime / mass);
+                velocity += _mode == ForceMode2D.Impulse ? _force : _force * Time.fixedDeltaTime;
             }
         }
 
@@ -39,9 +38,8 @@ namespace UnityEngine
     {
         public bool isTrigger;
         public bool enabled = true;
-        public Vector2 offset;
 
-        internal Vector2 center => (Vector2)transform.position + offset;
+        internal Vector2 center => transform.position;
         internal Rigidbody2D body => GetComponent<Rigidbody2D>();
         internal virtual Vector2 extents => Vector2.zero;
         internal virtual float worldRadius => -1;
