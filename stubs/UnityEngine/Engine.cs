@@ -18,14 +18,14 @@ namespace UnityEngine
         internal static bool loading;
         static float fixedTime;
 
-        public class Invocation
+        internal class Invocation
         {
             public string method;
             public float time;
             public float repeat;
         }
 
-        public class Routine
+        internal class Routine
         {
             public IEnumerator body;
             public float resumeAt;
@@ -113,14 +113,9 @@ namespace UnityEngine
             return registered.OfType<T>().Where(c => !c.destroyed && c.gameObject.activeInHierarchy).ToList();
         }
 
-        static List<MonoBehaviour> Active()
-        {
-            return behaviours.OfType<MonoBehaviour>().Where(b => b.isActiveAndEnabled).ToList();
-        }
-
         static void Send(string _message)
         {
-            foreach (MonoBehaviour b in Active())
+            foreach (MonoBehaviour b in behaviours.OfType<MonoBehaviour>().ToList())
             {
                 if (!b.isActiveAndEnabled)
                 {
