@@ -119,6 +119,16 @@ public static class Host
             int bricks = game.currentLevelBrickContainer ? game.currentLevelBrickContainer.Cast<Transform>().Count(t => t.gameObject.activeSelf && t.GetComponent<Brick>() && !t.GetComponent<Brick>().isDestroyed && t.GetComponent<Brick>().isBreakable) : 0;
             text.AppendLine(string.Format(CultureInfo.InvariantCulture, "{0}: coins {1}, lives {2}, bricks left {3}, balls {4}{5}", game.playState, game.coins, game.lifes, bricks, game.activeBalls.Count,
                 game.paddleGO ? string.Format(CultureInfo.InvariantCulture, ", paddle x {0:0.00}", game.paddleGO.transform.position.x) : ""));
+            // What moves in play: balls, falling elements, butterflies, dragons and boss elements.
+            foreach (GameObject go in Objects().Where(g => g.activeInHierarchy))
+            {
+                string what = game.activeBalls.Contains(go) ? "ball" : go.GetComponent<FallingElement>() ? "falling " + go.GetComponent<FallingElement>().fallingElementType
+                    : go.GetComponent<Butterfly>() ? "butterfly" : go.GetComponent<Dragon>() ? "dragon" : go.GetComponent<BossElement>() ? "boss element" : null;
+                if (what != null)
+                {
+                    text.AppendLine(string.Format(CultureInfo.InvariantCulture, "  {0} at {1:0.00},{2:0.00}", what, go.transform.position.x, go.transform.position.y));
+                }
+            }
         }
         else
         {

@@ -532,6 +532,7 @@ public class GameManager : MonoBehaviour
         bottomShieldGO.SetActive(false);
         bottomShieldHalfLeftGO.SetActive(false);
         bottomShieldHalfRightGO.SetActive(false);
+        isShieldBonusActive = isHalfLeftShieldBonusActive = isHalfRightShieldBonusActive = false;
 
         activeBalls.Clear();
 
@@ -1197,7 +1198,7 @@ public class GameManager : MonoBehaviour
         commonPopupBackgroundOverlay.SetActive(false);
         levelFailedSurviveModePanelGO.SetActive(false);
         surviveModeDoubleBonusEarnedGo.SetActive(false);
-        surviveModeDoubleCoinsButtonGo.SetActive(false);
+        surviveModeDoubleCoinsButtonGo.SetActive(true);
 
         earnedCoinsAtCurrentLevel = catchedCoinsAtCurrentLevel;
         coins += earnedCoinsAtCurrentLevel;

@@ -88,6 +88,21 @@ public class PlayTests
     }
 
     [Fact]
+    public void AShieldCanBeBoughtAgainAfterALevelThatEndedWithItsShieldUp()
+    {
+        var play = new Play().Level(2).Do("click GameManager.ReleaseBall 0,0");
+        play.Game.coins = 440;
+        play.Do("click BonusManager.OpenBonusContainer", "wait 0.3", "click BonusManager.ShieldButtonPress", "wait 0.5", "click GameManager.DEVKillAll", "wait 1.5");
+        Assert.True(play.Active("levelCompletedPanelGO"));
+        Assert.True(play.Game.isShieldBonusActive);
+        play.Do("click GameManager.ShowLevelSelectButtonClick", "click LevelButton3/LevelButton.SelectLevel", "wait 1", "click GameManager.ReleaseBall 0,0");
+        play.Do("click BonusManager.OpenBonusContainer", "wait 0.3", "click BonusManager.ShieldButtonPress", "wait 0.5");
+        Assert.True(play.Active("bottomShieldGO"));
+        Assert.Equal(-4.6f, play.Game.bottomShieldGO.transform.position.y, 2);
+        Assert.Contains("infoPanelTextGO: Shield activated!", play.Show());
+    }
+
+    [Fact]
     public void ATimedLevelFailsAtZeroAndAnAdGivesThirtySeconds()
     {
         var play = new Play().Level(10).Do("wait 0.3");

@@ -56,7 +56,9 @@ public class SurvivalTests
         Assert.True(play.Active("surviveModeCompletedBrickNewRecordGo"));
         Assert.True(play.Active("surviveModeCompletedTimeNewRecordGo"));
         Assert.Contains("[leaderboard] SURVIVE_LEADERBOARD_ID <- " + destroyed, play.log);
+        Assert.True(play.Active("surviveModeDoubleCoinsButtonGo"));
         play.Do("click GameManager.SurviveModeDoubleCoinsButtonClick");
+        Assert.False(play.Active("surviveModeDoubleCoinsButtonGo"));
         Assert.Equal(12 + 24, play.Game.coins);
         Assert.Contains("surviveModeDoubleBonusEarnedCoinsText: +24", play.Show());
 
