@@ -23,14 +23,14 @@ public class AnimateUiElement:MonoBehaviour
 		originalAnchoredPosition = transform.GetComponent<RectTransform> ().anchoredPosition;
 		if(animType == AnimType.SWIPE_FROM_BOTTOM)
 		{
-			// Starts moveAmount above the resting y and slides back to it.
-			transform.GetComponent<RectTransform> ().anchoredPosition += new Vector2(0,moveAmount);
+			// Starts moveAmount below the resting y and slides back to it.
+			transform.GetComponent<RectTransform> ().anchoredPosition -= new Vector2(0,moveAmount);
 			transform.GetComponent<RectTransform>().DOAnchorPosY(originalAnchoredPosition.y,animTime).SetEase(ease).SetDelay(delay);
 		}
 		if(animType == AnimType.SWIPE_FROM_LEFT)
 		{
-			// Starts moveAmount to the right of the resting x and slides back to it.
-			transform.GetComponent<RectTransform> ().anchoredPosition += new Vector2(moveAmount,0);
+			// Starts moveAmount to the left of the resting x and slides back to it.
+			transform.GetComponent<RectTransform> ().anchoredPosition -= new Vector2(moveAmount,0);
 			transform.GetComponent<RectTransform>().DOAnchorPosX(originalAnchoredPosition.x,animTime).SetEase(ease).SetDelay(delay);
 		}
 		if(isFade)

@@ -10,6 +10,8 @@ public class Butterfly : MonoBehaviour
 
     private int hitCount = 0;
 
+    private bool isKilled;
+
     private int hitNeedsForKill = 2;
 
     public float initialForce = 60f;
@@ -98,6 +100,12 @@ public class Butterfly : MonoBehaviour
    
     public void Kill()
     {
+        // Destroy waits for the end of the frame, so a second hit or call in this frame is ignored.
+        if (isKilled)
+        {
+            return;
+        }
+        isKilled = true;
         // Uses <=, so a 15 setting drops on 0..15: 16 chances in 100.
         if (Random.Range(0, 100) <= dropPercentage)
         {

@@ -10,6 +10,7 @@ public class Dragon : MonoBehaviour {
 
     public bool isFlying;
     public bool isDisappearing;
+    private bool isHit;
 
     public enum FlyingDirection
     {
@@ -31,6 +32,12 @@ public class Dragon : MonoBehaviour {
     /// </summary>
     public void BallHit()
     {
+        // Destroy waits for the end of the frame, so a second hit in this frame drops nothing more.
+        if (isHit)
+        {
+            return;
+        }
+        isHit = true;
         GameObject go = Instantiate(GameManager.instance.fallingElementPrefab, GameManager.instance.activeElementsContainer.transform);
         go.transform.position = gameObject.transform.position;
         if (UnityEngine.Random.Range(0, 100) < 30)

@@ -533,6 +533,7 @@ public class GameManager : MonoBehaviour
         bottomShieldHalfLeftGO.SetActive(false);
         bottomShieldHalfRightGO.SetActive(false);
         isShieldBonusActive = isHalfLeftShieldBonusActive = isHalfRightShieldBonusActive = false;
+        isRocketBonusActive = isFireballBonusActive = isExplosiveBonusActive = isBiggerBallBonusActive = false;
 
         activeBalls.Clear();
 

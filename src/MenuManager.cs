@@ -278,8 +278,6 @@ public class MenuManager : MonoBehaviour
     {
         AudioManager.instance.Click();
         
-        GameManager.instance.isSurvivalModeTutorialShowed = false;
-        
         if (!GameManager.instance.isSurvivalModeTutorialShowed)
         {
             GameManager.instance.isSurvivalModeTutorialShowed = true;

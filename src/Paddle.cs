@@ -72,15 +72,16 @@ public class Paddle : MonoBehaviour
         }
         
 
-        float movementSpeedTempRatio = 0.8f;
+        // The delta is the finger's move in this frame, so it is not scaled by the frame time again.
+        float movementSpeedTempRatio = 0.8f / 60f;
 
         if (GameManager.instance.isReverseBonusActive)
         {
-            transform.Translate(-touchDelta.x * Time.deltaTime * movementSpeedTempRatio, 0f, 0f);
+            transform.Translate(-touchDelta.x * movementSpeedTempRatio, 0f, 0f);
         }
         else
         {
-            transform.Translate(touchDelta.x * Time.deltaTime * movementSpeedTempRatio, 0f, 0f);
+            transform.Translate(touchDelta.x * movementSpeedTempRatio, 0f, 0f);
         }
         
         float minX = -2.96f + spriteRenderer.size.x / 2f;

@@ -16,7 +16,7 @@ public class EffectTests
 
         RectTransform coins = play.Game.levelCompletedCoinsText.GetComponent<RectTransform>();
         play.Game.ShowTransformWithAnimation(play.Game.levelCompletedPanelGO);
-        Assert.Equal(100, coins.anchoredPosition.y, 1);
+        Assert.Equal(-100, coins.anchoredPosition.y, 1);
         Assert.Equal(0, coins.GetComponent<CanvasGroup>().alpha);
         play.Do("wait 0.6");
         Assert.Equal(0, coins.anchoredPosition.y, 1);

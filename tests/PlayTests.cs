@@ -88,14 +88,19 @@ public class PlayTests
     }
 
     [Fact]
-    public void AShieldCanBeBoughtAgainAfterALevelThatEndedWithItsShieldUp()
+    public void BonusesOfALevelThatEndedWithThemUpDoNotCarryIntoTheNextAndTheShieldCanBeBoughtAgain()
     {
         var play = new Play().Level(2).Do("click GameManager.ReleaseBall 0,0");
         play.Game.coins = 440;
-        play.Do("click BonusManager.OpenBonusContainer", "wait 0.3", "click BonusManager.ShieldButtonPress", "wait 0.5", "click GameManager.DEVKillAll", "wait 1.5");
+        play.Do("click BonusManager.OpenBonusContainer", "wait 0.3", "click BonusManager.ShieldButtonPress", "wait 0.5");
+        Drop(play, FallingElement.FallingElementType.ROCKET);
+        Drop(play, FallingElement.FallingElementType.FIREBALL, 1);
+        play.Do("wait 0.8", "click GameManager.DEVKillAll", "wait 1.5");
         Assert.True(play.Active("levelCompletedPanelGO"));
-        Assert.True(play.Game.isShieldBonusActive);
-        play.Do("click GameManager.ShowLevelSelectButtonClick", "click LevelButton3/LevelButton.SelectLevel", "wait 1", "click GameManager.ReleaseBall 0,0");
+        Assert.True(play.Game.isShieldBonusActive && play.Game.isRocketBonusActive && play.Game.isFireballBonusActive);
+        play.Do("click GameManager.ShowLevelSelectButtonClick", "click LevelButton3/LevelButton.SelectLevel", "wait 1", "click GameManager.ReleaseBall 0,0", "wait 1");
+        Assert.False(play.Game.isRocketBonusActive || play.Game.isFireballBonusActive);
+        Assert.Empty(play.Game.activeElementsContainer.Children<Rocket>());
         play.Do("click BonusManager.OpenBonusContainer", "wait 0.3", "click BonusManager.ShieldButtonPress", "wait 0.5");
         Assert.True(play.Active("bottomShieldGO"));
         Assert.Equal(-4.6f, play.Game.bottomShieldGO.transform.position.y, 2);

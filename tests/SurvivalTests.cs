@@ -63,7 +63,9 @@ public class SurvivalTests
         Assert.Contains("surviveModeDoubleBonusEarnedCoinsText: +24", play.Show());
 
         play.Restart();
-        play.Do("key Escape", "wait 0.3", "click MenuManager.SurvivalModeButtonClick", "click MenuManager.StartSurvivalMode", "wait 0.1");
+        play.Do("key Escape", "wait 0.3", "click MenuManager.SurvivalModeButtonClick", "wait 0.1");
+        Assert.False(play.Active("survivalModeTutorialPanelGo"));
+        Assert.Equal("Level5000", play.Game.currentLevelBrickContainer.name);
         Assert.Contains("destroyedBricksCountRecordText: Record: " + destroyed, play.Show());
     }
 }
