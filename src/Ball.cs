@@ -440,11 +440,11 @@ public class Ball : MonoBehaviour
                 rb2D.velocity = Vector3.zero;
                 GetComponent<CircleCollider2D>().enabled = false;
                 transform.SetParent(coll.gameObject.transform);
-                float ballWidth = GetComponent<SpriteRenderer>().bounds.size.y;
-                float paddleWidth = coll.gameObject.GetComponent<SpriteRenderer>().bounds.size.y;
+                float ballHeight = GetComponent<SpriteRenderer>().bounds.size.y;
+                float paddleHeight = coll.gameObject.GetComponent<SpriteRenderer>().bounds.size.y;
                 // Puts the ball's bottom on the paddle's top using half of each height. For
                 // example, ball 0.2 and paddle 0.3 give 0.25.
-                transform.localPosition = new Vector3(transform.localPosition.x, ballWidth / 2 + paddleWidth / 2, transform.localPosition.z);
+                transform.localPosition = new Vector3(transform.localPosition.x, ballHeight / 2 + paddleHeight / 2, transform.localPosition.z);
             }
             else
             {

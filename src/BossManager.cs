@@ -9,7 +9,7 @@ using DG.Tweening;
 public class BossManager : MonoBehaviour
 {
     public GameObject bossElementPrefabGo;
-    private float tweenSpeed = 14f;
+    private float tweenDuration = 14f;
     public Transform[] waypoints;
 
     private bool isTweensPaused;
@@ -76,9 +76,9 @@ public class BossManager : MonoBehaviour
 
         Vector3[] path = new Vector3[waypoints.Length];
         int i = 0;
-        foreach (Transform transform in waypoints)
+        foreach (Transform waypoint in waypoints)
         {
-            path[i] = new Vector3(transform.position.x, transform.position.y, transform.position.z);
+            path[i] = new Vector3(waypoint.position.x, waypoint.position.y, waypoint.position.z);
             i++;
         }
         int spriteIndex = 0;
@@ -97,9 +97,9 @@ public class BossManager : MonoBehaviour
         {
             // Every element runs the same closed path in 14 s, looping forever. Each one starts
             // 14/100 = 0.14 s after the previous, so 8 elements spread over 0.98 s.
-            Tween _tween = element.transform.DOPath(path, tweenSpeed, PathType.CatmullRom, PathMode.Full3D, 5, Color.red).SetOptions(true).SetEase(Ease.Linear).SetDelay(delay).
+            Tween _tween = element.transform.DOPath(path, tweenDuration, PathType.CatmullRom, PathMode.Full3D, 5, Color.red).SetOptions(true).SetEase(Ease.Linear).SetDelay(delay).
             SetLoops(-1);
-            delay += tweenSpeed / 100f;
+            delay += tweenDuration / 100f;
         }
         // Created paused. Update resumes them once the state is PLAYING.
         PauseTweens();

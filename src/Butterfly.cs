@@ -29,13 +29,13 @@ public class Butterfly : MonoBehaviour
     void Start()
     {
         // Tiers: 0..49 gives 1 hit, 15% drop; 50..79 gives 2 hits, 30%; 80..99 gives 3 hits, 50%.
-        int _temp = Random.Range(0, 100);
-        if (_temp < 50)
+        int _roll = Random.Range(0, 100);
+        if (_roll < 50)
         {
             hitNeedsForKill = 1;
             dropPercentage = 15;
         }
-        else if (_temp < 80)
+        else if (_roll < 80)
         {
             hitNeedsForKill = 2;
             dropPercentage = 30;

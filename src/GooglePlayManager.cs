@@ -130,14 +130,14 @@ public class GooglePlayManager : MonoBehaviour
     public void PostScore(int _score, int _levelCompleted)
     {
         #if UNITY_ANDROID
-            string generalAchievement = "GENERAL_LEADERBOARD_ID";
-            string scoreAchievement = "CLASSIC_LEADERBOARD_ID";
+            string generalLeaderboardId = "GENERAL_LEADERBOARD_ID";
+            string classicLeaderboardId = "CLASSIC_LEADERBOARD_ID";
 
             // post score to Classic leaderboard
-            Social.ReportScore(_score, scoreAchievement, (bool success) => {
+            Social.ReportScore(_score, classicLeaderboardId, (bool success) => {
             });
             // post completed levels to general leaderboard
-            Social.ReportScore(_levelCompleted, generalAchievement, (bool success) => {
+            Social.ReportScore(_levelCompleted, generalLeaderboardId, (bool success) => {
             });
         #endif
     }

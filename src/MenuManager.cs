@@ -327,12 +327,12 @@ public class MenuManager : MonoBehaviour
         float animationDelay = 0;
         foreach (Transform tr in levelButtonsContainer2.transform)
         {
-            bool isAvailable = true;
+            bool isLocked = true;
             int starsCollectedAmount = 0;
             bool isCurrentLevel = false;
 
             if (levelCompleted + 1 >= currentLevel)
-                isAvailable = false;
+                isLocked = false;
 
             if (levelCompleted + 1 == currentLevel)
             {
@@ -345,7 +345,7 @@ public class MenuManager : MonoBehaviour
             }
             
             starsCollectedAmount = GetStarsCollectedAmount(currentLevel);
-            tr.GetComponent<LevelButton>().Init(isAvailable, starsCollectedAmount, isCurrentLevel);
+            tr.GetComponent<LevelButton>().Init(isLocked, starsCollectedAmount, isCurrentLevel);
 
             if (levelCompleted - 6 < currentLevel && levelCompleted + 14 > currentLevel)
             {

@@ -13,9 +13,9 @@ public static class SaveManager
     {
         string destination = Path.Combine(Application.persistentDataPath, "savedGame.gd");
 
-        var upgradeString = JsonConvert.SerializeObject(saveData);
+        var json = JsonConvert.SerializeObject(saveData);
         
-        File.WriteAllText(destination, upgradeString);
+        File.WriteAllText(destination, json);
     }
 
     public static bool IsSaveExists()
@@ -30,11 +30,11 @@ public static class SaveManager
     {
         if (File.Exists(Application.persistentDataPath + "/savedGame.gd"))
         {
-            string destination = Path.Combine(Application.persistentDataPath, "savedGame.gd");
+            string source = Path.Combine(Application.persistentDataPath, "savedGame.gd");
             
-            var upgradeString = File.ReadAllText(destination);
+            var json = File.ReadAllText(source);
             
-            SaveData imported = JsonConvert.DeserializeObject<SaveData>(upgradeString);
+            SaveData imported = JsonConvert.DeserializeObject<SaveData>(json);
 
             return imported;
         }
