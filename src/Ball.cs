@@ -267,7 +267,6 @@ public class Ball : MonoBehaviour
             // the bumper, then leaves along the bumper's rotating right axis with up to ±0.5
             // jitter per axis.
             isTeleporting = true;
-            Vector2 lastVelocity = rb2D.velocity;
             rb2D.velocity = Vector2.zero;
             transform.DOMove(collision.gameObject.transform.position, 0.3f, false).OnComplete(() =>
             {

@@ -125,7 +125,7 @@ public class BonusManager : MonoBehaviour
         {
             watchAMovieButton.interactable = false;
             ShowOptions options = new ShowOptions {
-                resultCallback = new System.Action<ShowResult>(AdCallback)
+                resultCallback = AdCallback
             };
             Advertisement.Show(options);
             return;

@@ -97,7 +97,7 @@ public class BossManager : MonoBehaviour
         {
             // Every element runs the same closed path in 14 s, looping forever. Each one starts
             // 14/100 = 0.14 s after the previous, so 8 elements spread over 0.98 s.
-            Tween _tween = element.transform.DOPath(path, tweenDuration, PathType.CatmullRom, PathMode.Full3D, 5, Color.red).SetOptions(true).SetEase(Ease.Linear).SetDelay(delay).
+            element.transform.DOPath(path, tweenDuration, PathType.CatmullRom, PathMode.Full3D, 5, Color.red).SetOptions(true).SetEase(Ease.Linear).SetDelay(delay).
             SetLoops(-1);
             delay += tweenDuration / 100f;
         }

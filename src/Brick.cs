@@ -216,7 +216,7 @@ public class Brick : MonoBehaviour
                 }
                 
                 // The health bar empties linearly. For example, 5 of 20 hits gives a fill of 0.75.
-                bigBossHealthBarImage.fillAmount = 1 - ((float)bigBossHitCount / (float)bigBossHitNeeded);
+                bigBossHealthBarImage.fillAmount = 1 - ((float)bigBossHitCount / bigBossHitNeeded);
             }
             return;
         }

@@ -464,7 +464,6 @@ public class GameManager : MonoBehaviour
         currentLevelBrickContainer.DOMoveY(currentLevelBrickContainer.position.y - _moveAmount, surviveGameModeMoveAnimationTime).SetEase(Ease.InOutQuad).OnComplete(() =>
         {
             surviveGameModeIsMovingByTween = false;
-            return;
         });
     }
 
@@ -545,11 +544,11 @@ public class GameManager : MonoBehaviour
         }
         if (currentLevelData.isTimedLevel)
         {
-            ((Text)levelTimeText).color = new Color32(255, 255, 0, 255);
+            levelTimeText.color = new Color32(255, 255, 0, 255);
         }
         else
         {
-            ((Text)levelTimeText).color = new Color32(255, 255, 255, 255);
+            levelTimeText.color = new Color32(255, 255, 255, 255);
         }
         surviveGameModeSpeedTime = 0.0f;
         surviveGameModeMoveSpeed = surviveGameModeMoveSpeedIncreasingAmount;
@@ -1095,7 +1094,6 @@ public class GameManager : MonoBehaviour
         ball.transform.DOScale(0, 0.5f).OnComplete(() =>
         {
             Destroy(ball);
-            return;
         });
 
         if (activeBalls.Count <= 0)
@@ -1144,7 +1142,7 @@ public class GameManager : MonoBehaviour
 
     public void UpdateCoinsText ()
     {
-        coinsText.text = ((int)coins).ToString();
+        coinsText.text = coins.ToString();
     }
 
     public void UpdateLifesText()
@@ -1588,7 +1586,7 @@ public class GameManager : MonoBehaviour
     {
         instance.particleAnimationManager.PlayBomb(_position);
         yield return new WaitForSeconds(0.2f);
-        Collider2D[] hitColliders = Physics2D.OverlapCircleAll((Vector2)_position, bombRadius);
+        Collider2D[] hitColliders = Physics2D.OverlapCircleAll(_position, bombRadius);
         int i = 0;
         while (i < hitColliders.Length)
         {
@@ -1656,7 +1654,6 @@ public class GameManager : MonoBehaviour
             commonPopupBackgroundOverlay.GetComponent<CanvasGroup>().DOFade(0, 0.2f).OnComplete(() =>
             {
                 commonPopupBackgroundOverlay.SetActive(false);
-                return;
             });
         }
         else if (backgroundOverlayId == 2)
@@ -1664,7 +1661,6 @@ public class GameManager : MonoBehaviour
             commonPopupBackgroundOverlay2.GetComponent<CanvasGroup>().DOFade(0, 0.2f).OnComplete(() =>
             {
                 commonPopupBackgroundOverlay2.SetActive(false);
-                return;
             });
         }
         else
@@ -1672,13 +1668,11 @@ public class GameManager : MonoBehaviour
             commonPopupBackgroundOverlay3.GetComponent<CanvasGroup>().DOFade(0, 0.2f).OnComplete(() =>
             {
                 commonPopupBackgroundOverlay3.SetActive(false);
-                return;
             });
         }
         _gameObject.transform.DOScale(0, 0.2f).SetEase(Ease.InBack).OnComplete(() =>
         {
             _gameObject.SetActive(false);
-            return;
         });
         
     }
@@ -1986,7 +1980,6 @@ public class GameManager : MonoBehaviour
             {
                 UpdateLifesText();
                 Destroy(flyingLife);
-                return;
             });
         }
     }
@@ -2152,7 +2145,7 @@ public class GameManager : MonoBehaviour
     {
         foreach (Transform a in currentLevelBrickContainer)
         {
-            if (a.GetComponent<Brick>() && a.GetComponent<Brick>() && a.GetComponent<Brick>().isBreakable)
+            if (a.GetComponent<Brick>() && a.GetComponent<Brick>().isBreakable)
             {
                 a.GetComponent<Brick>().AutoKill();
             }

@@ -34,9 +34,7 @@ public static class SaveManager
             
             var json = File.ReadAllText(source);
             
-            SaveData imported = JsonConvert.DeserializeObject<SaveData>(json);
-
-            return imported;
+            return JsonConvert.DeserializeObject<SaveData>(json);
         }
         else
         {
