@@ -1,20 +1,19 @@
 using UnityEngine;
 
 /// <summary>
-/// Spawns falling elements. The integer keys are FallingElementType values by enum order, so
-/// reordering the enum changes what these numbers pick.
+/// Spawns falling elements. The weighted randomizer's integer keys are FallingElementType values.
 /// </summary>
 public class FallingElementsManager : MonoBehaviour {
 
     /// <summary>
-    /// Chooses only from unwelcome types: 7 (SMALLER) and REVERSE at weight 2 each, and 12 (FASTER)
-    /// at weight 1. That gives 40%, 40% and 20%.
+    /// Chooses only from unwelcome types: SMALLER and REVERSE at weight 2 each, and FASTER at
+    /// weight 1. That gives 40%, 40% and 20%.
     /// </summary>
     public void CreateBadFallingElement(Vector3 _position) {
         var shuffler = new Weighted_Randomizer.DynamicWeightedRandomizer<int>();
-        shuffler.Add(7, 2);
+        shuffler.Add((int)FallingElement.FallingElementType.SMALLER, 2);
         shuffler.Add((int)FallingElement.FallingElementType.REVERSE, 2);
-        shuffler.Add(12, 1);
+        shuffler.Add((int)FallingElement.FallingElementType.FASTER, 1);
         GameObject go = Instantiate(GameManager.instance.fallingElementPrefab, GameManager.instance.activeElementsContainer.transform);
         go.transform.position = _position;
         go.GetComponent<FallingElement>().Init((FallingElement.FallingElementType)shuffler.NextWithReplacement());
@@ -44,49 +43,49 @@ public class FallingElementsManager : MonoBehaviour {
         // The weights are relative; each entry is added only while its effect would still matter.
         // Examples are multiball at 4 balls or fewer, a shield not overlapping an active one, a
         // paddle size not yet at its limit, lives below the maximum, and one gift per level.
-        shuffler.Add(0, 20);
+        shuffler.Add((int)FallingElement.FallingElementType.COIN, 20);
         
         if(GameManager.instance.activeBalls.Count <= 4)
         {
-            shuffler.Add(1, 15);
+            shuffler.Add((int)FallingElement.FallingElementType.MULTIBALL, 15);
         }
 
         if (!GameManager.instance.isShieldBonusActive && !GameManager.instance.isHalfLeftShieldBonusActive && !GameManager.instance.isHalfRightShieldBonusActive)
         {
-            shuffler.Add(2, 10);
+            shuffler.Add((int)FallingElement.FallingElementType.SHIELD, 10);
         }
         if (!GameManager.instance.isShieldBonusActive && !GameManager.instance.isHalfLeftShieldBonusActive)
         {
-            shuffler.Add(3, 10);
+            shuffler.Add((int)FallingElement.FallingElementType.SHIELD_LEFT, 10);
         }
         if (!GameManager.instance.isShieldBonusActive && !GameManager.instance.isHalfRightShieldBonusActive)
         {
-            shuffler.Add(4, 10);
+            shuffler.Add((int)FallingElement.FallingElementType.SHIELD_RIGHT, 10);
         }
-        shuffler.Add(5, 10);
+        shuffler.Add((int)FallingElement.FallingElementType.MAGNET, 10);
         if(GameManager.instance.paddleGO.GetComponent<SpriteRenderer>().size.x < GameManager.instance.paddleMaxSizeX)
         {
-            shuffler.Add(6, 10);
+            shuffler.Add((int)FallingElement.FallingElementType.BIGGER, 10);
         }
         if(GameManager.instance.paddleGO.GetComponent<SpriteRenderer>().size.x > GameManager.instance.paddleMinSizeX)
         {
-            shuffler.Add(7, 10);
+            shuffler.Add((int)FallingElement.FallingElementType.SMALLER, 10);
         }
         if(GameManager.instance.lifes < GameManager.instance.maxLifes)
         {
-            shuffler.Add(8, 3);
+            shuffler.Add((int)FallingElement.FallingElementType.LIFE, 3);
         }
-        shuffler.Add(9, 4);
-        shuffler.Add(10, 3);
+        shuffler.Add((int)FallingElement.FallingElementType.FIREBALL, 4);
+        shuffler.Add((int)FallingElement.FallingElementType.ROCKET, 3);
 
         if (!GameManager.instance.isGiftDroppedAtCurrentLevel)
         {
-            shuffler.Add(11, 3);
+            shuffler.Add((int)FallingElement.FallingElementType.GIFT, 3);
         }
-        shuffler.Add(12, 10);
-        shuffler.Add(13, 10);
+        shuffler.Add((int)FallingElement.FallingElementType.FASTER, 10);
+        shuffler.Add((int)FallingElement.FallingElementType.SLOWER, 10);
         shuffler.Add((int)FallingElement.FallingElementType.REVERSE, 2);
-        shuffler.Add(14, 2);
+        shuffler.Add((int)FallingElement.FallingElementType.EXPLOSIVE, 2);
         shuffler.Add((int)FallingElement.FallingElementType.MEGA_COIN, 1);
         shuffler.Add((int)FallingElement.FallingElementType.BIGGER_BALL, 10);
         shuffler.Add((int)FallingElement.FallingElementType.HAMMER, 5);

@@ -180,7 +180,7 @@ public class GameManager : MonoBehaviour
 
     public PlayState playState;
 
-    private const float paddleDefaultSizeX = 1.4f;
+    public const float paddleDefaultSizeX = 1.4f;
     public float paddleMaxSizeX = 2.6f;
     public float paddleMinSizeX = 0.5f;
 
@@ -1824,7 +1824,7 @@ public class GameManager : MonoBehaviour
         {
             a.GetComponent<Ball>().TurnOnBiggerBallBonus();
         }
-        biggerBallBonusRemainingTime = fasterBonusTime;
+        biggerBallBonusRemainingTime = biggerBallBonusTime;
         isBiggerBallBonusActive = true;
     }
     public void DeactivateBiggerBallBonus()

@@ -52,8 +52,8 @@ public class UpgradeManager : MonoBehaviour
 
     public float GetPaddleStartingSize()
     {
-        //1.4 at level 0, growing toward GameManager.paddleMaxSizeX (2.6) and leaving room for the bigger bonus
-        return 1.4f + GetLevel(UpgradeType.PADDLE_SIZE) * (GameManager.instance.paddleMaxSizeX - 1.4f) / (maxLevel + 1);
+        //paddleDefaultSizeX (1.4) at level 0, growing toward paddleMaxSizeX (2.6) and leaving room for the bigger bonus
+        return GameManager.paddleDefaultSizeX + GetLevel(UpgradeType.PADDLE_SIZE) * (GameManager.instance.paddleMaxSizeX - GameManager.paddleDefaultSizeX) / (maxLevel + 1);
     }
 
     public float GetfallingElementDropPercentage()
